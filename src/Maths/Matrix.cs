@@ -171,10 +171,9 @@ namespace BaseTools.Maths {
           if(i == rowCount) {
             i = r;
             lead++;
-            // If no column is left, the pivot stays on the last column, which may be zero.
+            // If no column is left, the remaining rows are all zero and the form is reached.
             if(colCount == lead) {
-              lead--;
-              break;
+              return;
             }
           }
         }
@@ -185,7 +184,7 @@ namespace BaseTools.Maths {
           matrix[r, row] = matrix[i, row];
           matrix[i, row] = temp;
         }
-        // Scales the pivot row so the pivot is 1; a zero pivot here yields NaN.
+        // Scales the pivot row so the pivot is 1.
         double divisor = matrix[r, lead];
         for(int row = 0; row < colCount; row++) {
           matrix[r, row] /= divisor;

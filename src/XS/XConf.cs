@@ -27,7 +27,7 @@ namespace BaseTools.XS
 
         /// <summary>
         /// Creates the folders, writes the default image and the program information, and makes the
-        /// "software" subfolder. The program information is overwritten on every call.
+        /// all-users "software" subfolder. The program information is overwritten on every call.
         /// </summary>
         public static void EnsureXConf()
         {
@@ -40,7 +40,7 @@ namespace BaseTools.XS
                 xsconf.ProgramImage = bm;
             }
             xsconf.ProgramInfo=new XSInfo("XConf","Jane \"Example\" Doe","XSettings subset for Configurations", System.Reflection.Assembly.GetExecutingAssembly().Location);
-            DirectoryInfo dirInfo = new DirectoryInfo(xsconf.RelativeTo("software"));
+            DirectoryInfo dirInfo = new DirectoryInfo(xsconf.RelativeTo("#software"));
             if (!dirInfo.Exists)
             {
                 dirInfo.Create();

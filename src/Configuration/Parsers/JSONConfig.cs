@@ -410,6 +410,9 @@ namespace BaseTools.Configuration.Parsers
             while (SourceParser.Available())
             {
                 StringBlock block = SourceParser.ReadBlock();
+                // Trailing whitespace or a comment at the end of input gives an empty block, which
+                // is no value for the last key.
+                if (block.IsEmpty) continue;
                 if ((!block.Quoted) && block.Data == "{")
                 {
                     // The opening '{' of the document reaches here with Name still true, so it is
