@@ -277,9 +277,9 @@ namespace BaseTools.Configuration {
 			return false;
 		}
 
-		/// <summary>Returns a bool for whether there is a pair with the specified name.</summary>
+		/// <summary>Returns a bool for whether there is a string with the specified name.</summary>
 		public bool HasString(string key) {
-			return HasPair(new StringValidator(key));
+			return HasString(new StringValidator(key));
 		}
 		
 		/// <summary>Returns a bool for whether there is a string with the specified name.</summary>
@@ -357,7 +357,7 @@ namespace BaseTools.Configuration {
 		/// <summary>Sets the specified string to the specified value</summary>
 		public bool SetString(IValidator<string> validator, string val) {
 			foreach (ConfigPair pair in listPairs) {
-				if (validator.ItemValid(pair.Key)) {
+				if (pair.DataIsString && validator.ItemValid(pair.Key)) {
 					pair.Data = val;
 					return true;
 				}

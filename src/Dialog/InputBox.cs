@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace BaseTools.Dialog {
     /// <summary>
-    /// Builds a throwaway modal form on each call; nothing is kept between calls.
+    /// Builds a throwaway modal form on each call and disposes it; nothing is kept between calls.
     /// </summary>
     public static class InputBox {
         /// <summary>
@@ -68,10 +68,12 @@ namespace BaseTools.Dialog {
             form.CancelButton = buttonCancel;
 
             DialogResult dialogResult = form.ShowDialog();
+            string text = textBox.Text;
+            form.Dispose();
             // Closing the window or pressing Cancel both yield null, so callers can tell cancel
             // from an empty entry.
             if(dialogResult != DialogResult.OK) return null;
-            return textBox.Text;
+            return text;
         }
     }
 }

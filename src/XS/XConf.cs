@@ -32,12 +32,17 @@ namespace BaseTools.XS
         public static void EnsureXConf()
         {
             xsconf.EnsureProgramGlobal();
-            if (xsconf.ProgramImage == null)
+            System.Drawing.Image image = xsconf.ProgramImage;
+            if (image == null)
             {
                 //Write Image
                 System.Resources.ResourceManager manager = new System.Resources.ResourceManager("BaseTools.Images", System.Reflection.Assembly.GetExecutingAssembly());
                 System.Drawing.Bitmap bm = (System.Drawing.Bitmap)manager.GetObject("xbasetools");
                 xsconf.ProgramImage = bm;
+            }
+            else
+            {
+                image.Dispose();
             }
             xsconf.ProgramInfo=new XSInfo("XConf","Jane \"Example\" Doe","XSettings subset for Configurations", System.Reflection.Assembly.GetExecutingAssembly().Location);
             DirectoryInfo dirInfo = new DirectoryInfo(xsconf.RelativeTo("#software"));

@@ -110,8 +110,8 @@ namespace BaseTools.XS
         }
         /// <summary>
         /// Marking the folder as a system folder makes the shell read desktop.ini for its icon. The
-        /// ini and icon are written only when desktop.ini is missing, so an existing xbt.ico makes
-        /// FileMode.CreateNew throw.
+        /// ini and icon are written only when desktop.ini is missing; an existing xbt.ico is
+        /// overwritten.
         /// </summary>
         public static void EnsureIcon()
         {
@@ -133,7 +133,7 @@ namespace BaseTools.XS
                 }
                 ResourceManager manager = new ResourceManager("BaseTools.Images", Assembly.GetExecutingAssembly());
                 Icon ic = (Icon)manager.GetObject("xbt");
-                Stream fs = new FileStream(IOHelper.RelativeTo(SettingsFolder, "xbt.ico"), FileMode.CreateNew);
+                Stream fs = new FileStream(IOHelper.RelativeTo(SettingsFolder, "xbt.ico"), FileMode.Create);
                 ic.Save(fs);
                 fs.Close();
             }

@@ -48,7 +48,7 @@ namespace BaseTools.Tests
             list.RemoveKey("title", false);
             Assert.False(list.HasString(new StringValidator("title", false)));
             list.RemoveKey("Count");
-            Assert.True(list.HasString("count"));
+            Assert.NotNull(list.GetPair("count"));
             Assert.Equal(new[] { "inner", "count", "fresh" }, list.Select(p => p.Key));
         }
 
@@ -67,14 +67,18 @@ namespace BaseTools.Tests
         public void MergeStringsOverwritesAndAppends()
         {
             ConfigList list = Sample();
+            list.AddString("inner", "text");
             ConfigList other = new ConfigList();
             other.AddString("TITLE", "merged");
             other.AddString("extra", "more");
+            other.AddString("Inner", "string");
             other.AddSection("skipped");
             list.MergeStrings(other);
             Assert.Equal("merged", list.GetString("Title"));
             Assert.Equal("more", list.GetString("extra"));
-            Assert.Equal(new[] { "Title", "inner", "count", "extra" }, list.Select(p => p.Key));
+            Assert.Equal("string", list.GetString("inner"));
+            Assert.Equal("inner", list.GetSection("inner").GetString("Name"));
+            Assert.Equal(new[] { "Title", "inner", "count", "inner", "extra" }, list.Select(p => p.Key));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using BaseTools.Configuration;
 using BaseTools.Configuration.Parsers;
 using Xunit;
@@ -11,6 +13,42 @@ namespace BaseTools.Tests
         static ConfigList RoundTrip(IConfig config, ConfigList list)
         {
             return config.ReadConfiguration(config.WriteConfiguration(list));
+        }
+
+        /// <summary>
+        /// Writes each text as an unquoted key with itself as unquoted data, and reads it back.
+        /// </summary>
+        static void AssertUnquotedRoundTrip(IConfig config, params string[] texts)
+        {
+            ConfigList list = new ConfigList();
+            foreach (string text in texts) { list.AddPair(new ConfigPair(text, text, false, false)); }
+            ConfigList read = RoundTrip(config, list);
+            Assert.Equal(texts, read.Select(p => p.Key));
+            Assert.Equal(texts, read.Select(p => p.DataAsString));
+        }
+
+        static void AssertNumbersRoundTripUnderACommaCulture(IConfig config)
+        {
+            ConfigList list = new ConfigList(new ConfigPair("d", 2.5), new ConfigPair("w", 3.0),
+                new ConfigPair("a", new object[] { 1.5, 2.0 }), new ConfigPair("after", 1));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(new object[] { 2.5, 3.0, new object[] { 1.5, 2.0 }, 1 }, RoundTrip(config, list).Select(p => p.Data));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        static void AssertListsThatContainEachOtherAreWritten(IConfig config)
+        {
+            ConfigList x = new ConfigList(), y = new ConfigList();
+            x.AddSection("y", y);
+            y.AddSection("x", x);
+            Assert.NotNull(ConfigList.FindPath(RoundTrip(config, x), "y/x/y/x"));
         }
 
         static object Data(ConfigList list, string path)
@@ -50,6 +88,10 @@ namespace BaseTools.Tests
             config.SaveConfiguration(file, list);
             AssertGeneral(config.LoadConfiguration(file));
             File.Delete(file);
+
+            AssertUnquotedRoundTrip(config, "a[0]", "]", "//b", "c/*d");
+            AssertNumbersRoundTripUnderACommaCulture(config);
+            AssertListsThatContainEachOtherAreWritten(config);
         }
 
         [Fact]
@@ -57,7 +99,7 @@ namespace BaseTools.Tests
         {
             ConfigList list = new GeneralConfig().ReadConfiguration("bad 1.2.3 odd ?x after \"v\" list [ 1.2.3 ?x nope ] end");
             Assert.Null(Data(list, "bad"));
-            Assert.False(list.HasString("odd"));
+            Assert.Null(list.GetPair("odd"));
             Assert.Equal("v", Data(list, "after"));
             Assert.Equal(new object[] { null, null }, (object[])Data(list, "list"));
         }
@@ -89,6 +131,10 @@ namespace BaseTools.Tests
             AssertJson(list);
             AssertJson(RoundTrip(config, list));
             AssertJson(RoundTrip(new JSONConfig(false), list));
+
+            AssertUnquotedRoundTrip(new JSONConfig(false), "a:b", "c,d", "[e]", "//f");
+            AssertNumbersRoundTripUnderACommaCulture(config);
+            AssertListsThatContainEachOtherAreWritten(config);
         }
 
         [Fact]
@@ -119,6 +165,9 @@ namespace BaseTools.Tests
             AssertSource(list);
             Assert.False(list.GetPair("plain").DataQuoted);
             AssertSource(RoundTrip(config, list));
+
+            AssertUnquotedRoundTrip(config, "http://example.org/a", "/*b", "c");
+            AssertListsThatContainEachOtherAreWritten(config);
         }
 
         static void AssertIni(ConfigList list)
@@ -167,6 +216,7 @@ namespace BaseTools.Tests
             AssertBuilder(list);
             Assert.Equal(7, list.GetList().Count);
             AssertBuilder(RoundTrip(config, list));
+            AssertListsThatContainEachOtherAreWritten(config);
         }
 
         [Fact]

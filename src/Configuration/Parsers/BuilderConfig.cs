@@ -55,8 +55,9 @@ namespace BaseTools.Configuration.Parsers {
 		}
 		
 		private void WriteConfiguration(ConfigList config, int scope, StringBuilder outputData) {
-			// Stops at a depth of 32767 so that deep nesting cannot exhaust the stack.
-			if (scope > 32767) {
+			// Stops at a depth of 255 so that deep nesting, as in lists that contain each other,
+			// cannot exhaust the stack.
+			if (scope > 255) {
 				return;
 			}
 			String tabs = new string('\t', scope);
@@ -112,20 +113,19 @@ namespace BaseTools.Configuration.Parsers {
 		}
 
 		/// <summary>
-		/// Keys holding whitespace or any token character are quoted so that they read back as one
-		/// block.
+		/// Empty keys and keys holding whitespace, any token character or a comment marker are quoted
+		/// so that they read back as one block.
 		/// </summary>
 		private bool ShouldQuote(string data) {
-			return data.Contains(" ") || data.Contains("\t") || data.Contains("\r") || data.Contains("\n")
+			return data.Length == 0 || data.Contains(" ") || data.Contains("\t") || data.Contains("\r") || data.Contains("\n")
 				|| data.Contains("=") || data.Contains(";") || data.Contains("\\") || data.Contains("\"")
-				|| data.Contains("{") || data.Contains("}");
+				|| data.Contains("{") || data.Contains("}") || data.Contains("//") || data.Contains("/*") || data.Contains("*/");
 		}
 
 		public ConfigList LoadConfiguration(string filename) {
-			TextReader tr = new StreamReader(IOHelper.CleanPath(filename));
-			ConfigList config = ReadConfiguration(new TextCharStream(tr));
-			tr.Close();
-			return config;
+			using (TextReader tr = new StreamReader(IOHelper.CleanPath(filename))) {
+				return ReadConfiguration(new TextCharStream(tr));
+			}
 		}
 
 		public ConfigList ReadConfiguration(string data) {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using BaseTools.Strings;
 using BaseTools.Helpers;
@@ -89,9 +90,9 @@ namespace BaseTools.Configuration.Parsers
 
         private void WriteConfiguration(ConfigList config, int scope, StringBuilder outputData)
         {
-            // Depth guard: past short.MaxValue nesting levels the branch is dropped silently
-            // instead of overflowing the stack.
-            if (scope > short.MaxValue)
+            // Depth guard: past byte.MaxValue nesting levels, as in lists that contain each other,
+            // the branch is dropped silently instead of overflowing the stack.
+            if (scope > byte.MaxValue)
             {
                 // ERROR in Data
                 return;
@@ -133,16 +134,16 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent);
                         autokey(pair, outputData);
                         double value = pair.DataAsDecimal;
-                        // A whole number gets ".00" appended, e.g. 3.0 is written "3.00", so the
-                        // reader still sees a '.' and loads it back as a double rather than an
-                        // int.
+                        // A whole number is written with two decimals, e.g. 3.0 is written "3.00",
+                        // so the reader still sees a '.' and loads it back as a double rather than
+                        // an int. Numbers use the invariant culture, whose decimal mark is '.'.
                         if ((value % 1.0) != 0.0)
                         {
-                            outputData.Append(' ').Append(value).AppendLine();
+                            outputData.Append(' ').Append(value.ToString(CultureInfo.InvariantCulture)).AppendLine();
                         }
                         else
                         {
-                            outputData.Append(' ').Append(value).AppendLine(".00");
+                            outputData.Append(' ').AppendLine(value.ToString("F2", CultureInfo.InvariantCulture));
                         }
                     }
                     else if (pair.DataIsBoolean)
@@ -175,7 +176,7 @@ namespace BaseTools.Configuration.Parsers
 
         private void WriteConfiguration(object[] arr, int scope, StringBuilder outputData)
         {
-            if (scope > short.MaxValue)
+            if (scope > byte.MaxValue)
             {
                 // ERROR in Data
                 return;
@@ -203,11 +204,11 @@ namespace BaseTools.Configuration.Parsers
                     double value = ConfigPair.ConvertToDecimal(data);
                     if ((value % 1.0) != 0.0)
                     {
-                        outputData.Append(value).AppendLine();
+                        outputData.AppendLine(value.ToString(CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        outputData.Append(value).AppendLine(".00");
+                        outputData.AppendLine(value.ToString("F2", CultureInfo.InvariantCulture));
                     }
                 }
                 else if (data is bool)
@@ -262,6 +263,11 @@ namespace BaseTools.Configuration.Parsers
                     || data.Contains("?")
                     || data.Contains("{")
                     || data.Contains("}")
+                    || data.Contains("[")
+                    || data.Contains("]")
+                    || data.Contains("//")
+                    || data.Contains("/*")
+                    || data.Contains("*/")
                     || data.Contains("\"");
         }
 
@@ -271,10 +277,10 @@ namespace BaseTools.Configuration.Parsers
         {
             // A StreamReader with no explicit encoding detects a byte order mark and otherwise
             // assumes UTF-8.
-            TextReader tr = new StreamReader(IOHelper.CleanPath(filename));
-            ConfigList lst = ReadConfiguration(new TextCharStream(tr));
-            tr.Close();
-            return lst;
+            using (TextReader tr = new StreamReader(IOHelper.CleanPath(filename)))
+            {
+                return ReadConfiguration(new TextCharStream(tr));
+            }
         }
         /// <summary> Reads </summary>
         /// <param name="data"></param>
@@ -322,9 +328,9 @@ namespace BaseTools.Configuration.Parsers
                         if (block.Data.Contains("."))
                         {
                             double db = 0.0;
-                            // double.TryParse uses the current culture, so where ',' is the
-                            // decimal mark a value like "1.5" may not parse and becomes null.
-                            if (double.TryParse(block.Data, out db))
+                            // Parsed with the invariant culture, as written, whatever the
+                            // current culture's decimal mark.
+                            if (double.TryParse(block.Data, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out db))
                             {
                                 data.Add(db);
                             }
@@ -412,7 +418,7 @@ namespace BaseTools.Configuration.Parsers
                         if (block.Data.Contains("."))
                         {
                             double db = 0.0;
-                            if (double.TryParse(block.Data, out db))
+                            if (double.TryParse(block.Data, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out db))
                             {
                                 List.AddPair(new ConfigPair(Key, db, KeyQuoted, false));
                             }

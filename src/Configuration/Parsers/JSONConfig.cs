@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using BaseTools.Strings;
 using BaseTools.Helpers;
@@ -103,7 +104,9 @@ namespace BaseTools.Configuration.Parsers
 
         private void WriteConfiguration(ConfigList config, int scope, StringBuilder outputData)
         {
-            if (scope > short.MaxValue)
+            // Past byte.MaxValue nesting levels, as in lists that contain each other, the branch is
+            // dropped instead of overflowing the stack.
+            if (scope > byte.MaxValue)
             {
                 // ERROR in Data
                 return;
@@ -152,15 +155,16 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent);
                         autokey(pair, outputData);
                         double value = pair.DataAsDecimal;
+                        // Numbers use the invariant culture, whose decimal mark is '.'.
                         if ((value % 1.0) != 0.0)
                         {
-                            outputData.Append(' ').Append(value);
+                            outputData.Append(' ').Append(value.ToString(CultureInfo.InvariantCulture));
                         }
                         else
                         {
                             // A whole double such as 2.0 is written as "2.00" so it loads back as
                             // a double.
-                            outputData.Append(' ').Append(value).Append(".00");
+                            outputData.Append(' ').Append(value.ToString("F2", CultureInfo.InvariantCulture));
                         }
                         if (Last) outputData.Append(',');
                         outputData.AppendLine();
@@ -201,7 +205,7 @@ namespace BaseTools.Configuration.Parsers
 
         private void WriteConfiguration(object[] arr, int scope, StringBuilder outputData)
         {
-            if (scope > short.MaxValue)
+            if (scope > byte.MaxValue)
             {
                 // ERROR in Data
                 return;
@@ -240,13 +244,11 @@ namespace BaseTools.Configuration.Parsers
                     double value = ConfigPair.ConvertToDecimal(data);
                     if ((value % 1.0) != 0.0)
                     {
-                        // value.ToString() uses the current culture and can produce a ',' decimal
-                        // mark, which the reader would then split as a separator.
-                        outputData.Append(value.ToString());
+                        outputData.Append(value.ToString(CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        outputData.Append(value.ToString()).Append(".00");
+                        outputData.Append(value.ToString("F2", CultureInfo.InvariantCulture));
                     }
                     if (Last) outputData.Append(',');
                     outputData.AppendLine();
@@ -307,17 +309,24 @@ namespace BaseTools.Configuration.Parsers
                     || data.Contains("{")
                     || data.Contains("}")
                     || data.Contains("\"")
-                    || data.Contains("\'");
+                    || data.Contains("\'")
+                    || data.Contains(":")
+                    || data.Contains(",")
+                    || data.Contains("[")
+                    || data.Contains("]")
+                    || data.Contains("//")
+                    || data.Contains("/*")
+                    || data.Contains("*/");
         }
 
         /// <summary> Loads the Configuration File (and sub parts) </summary>
         /// <param name="filename"> File to Load Config From </param>
         public ConfigList LoadConfiguration(string filename)
         {
-            TextReader tr = new StreamReader(IOHelper.CleanPath(filename));
-            ConfigList lst = ReadConfiguration(new TextCharStream(tr));
-            tr.Close();
-            return lst;
+            using (TextReader tr = new StreamReader(IOHelper.CleanPath(filename)))
+            {
+                return ReadConfiguration(new TextCharStream(tr));
+            }
         }
         /// <summary> Reads </summary>
         /// <param name="data"></param>
@@ -358,7 +367,7 @@ namespace BaseTools.Configuration.Parsers
                         else if (block.Data.Contains("."))
                         {
                             double db = 0.0;
-                            if (double.TryParse(block.Data, out db))
+                            if (double.TryParse(block.Data, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out db))
                             {
                                 data.Add(db);
                             }
@@ -456,7 +465,7 @@ namespace BaseTools.Configuration.Parsers
                     else if (block.Data.Contains("."))
                     {
                         double db = 0.0;
-                        if (double.TryParse(block.Data, out db))
+                        if (double.TryParse(block.Data, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out db))
                         {
                             List.AddPair(new ConfigPair(Key, db, KeyQuoted, false));
                         }

@@ -58,8 +58,8 @@ namespace BaseTools.Configuration.Parsers {
     }
 
     /// <summary>
-    /// An empty string must be quoted or it would vanish on write; any whitespace, quote, '^' or
-    /// brace would otherwise split or end the token when read back.
+    /// An empty string must be quoted or it would vanish on write; any whitespace, quote, '^',
+    /// brace or comment marker would otherwise split or end the token when read back.
     /// </summary>
     private bool ShouldQuote(string data) {
       return data.Length == 0 ||
@@ -70,7 +70,10 @@ namespace BaseTools.Configuration.Parsers {
               data.Contains("\n") ||
               data.Contains("^") ||
               data.Contains("{") ||
-              data.Contains("}")
+              data.Contains("}") ||
+              data.Contains("//") ||
+              data.Contains("/*") ||
+              data.Contains("*/")
              );
     }
 
@@ -91,7 +94,7 @@ namespace BaseTools.Configuration.Parsers {
 
     private void WriteConfiguration(ConfigList config, int scope, StringBuilder outputData) {
       // Guards against runaway recursion from nested lists; deeper levels are silently dropped.
-      if(scope > short.MaxValue) { return; }//likely impossible to have 32,767 indent scopes.
+      if(scope > byte.MaxValue) { return; }//lists that contain each other would overflow the stack.
 
       string tabs = new string('\t', scope);
       List<ConfigPair> configc = config.GetList();
@@ -165,11 +168,9 @@ namespace BaseTools.Configuration.Parsers {
     /// and returns a ConfigList from that configuration.
     /// </summary>
     public ConfigList LoadConfiguration(string filename) {
-      // The reader is closed only if parsing returns normally; an exception leaves the file open.
-      TextReader tr = new StreamReader(IOHelper.CleanPath(filename));
-      ConfigList lst = ReadConfiguration(new TextCharStream(tr));
-      tr.Close();
-      return lst;
+      using(TextReader tr = new StreamReader(IOHelper.CleanPath(filename))) {
+        return ReadConfiguration(new TextCharStream(tr));
+      }
     }
 
     /// <summary>
