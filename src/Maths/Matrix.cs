@@ -90,10 +90,10 @@ namespace BaseTools.Maths {
     /// <param name="a">The row to be swapped</param>
     /// <param name="b">The row to swap with</param>
     public void SwapRows(int a, int b) {
-      for(int c = table.GetLength(1), ac = 0; ac < c; ac++) {
-        var temp = table[a, ac];
-        table[a, ac] = table[b, ac];
-        table[b, ac] = temp;
+      for(int cols = table.GetLength(1), c = 0; c < cols; c++) {
+        var temp = table[a, c];
+        table[a, c] = table[b, c];
+        table[b, c] = temp;
       }
     }
 
@@ -178,16 +178,16 @@ namespace BaseTools.Maths {
           }
         }
 
-        // Swaps row i into position r; the counter runs across columns despite its name.
-        for(int row = 0; row < colCount; row++) {
-          double temp = matrix[r, row];
-          matrix[r, row] = matrix[i, row];
-          matrix[i, row] = temp;
+        // Swaps row i into position r.
+        for(int col = 0; col < colCount; col++) {
+          double temp = matrix[r, col];
+          matrix[r, col] = matrix[i, col];
+          matrix[i, col] = temp;
         }
         // Scales the pivot row so the pivot is 1.
         double divisor = matrix[r, lead];
-        for(int row = 0; row < colCount; row++) {
-          matrix[r, row] /= divisor;
+        for(int col = 0; col < colCount; col++) {
+          matrix[r, col] /= divisor;
         }
 
         // Clears the pivot column in every other row, above and below, giving reduced form.
