@@ -113,13 +113,12 @@ namespace BaseTools.Configuration.Parsers
             }
             string indent = new string('\t', scope);
             List<ConfigPair> lst = config.GetList();
-            bool Last = true;
+            bool CommaFollows = true;
             for (int i = 0; i < lst.Count; i++)
             {
                 ConfigPair pair = lst[i];
-                // Last is true for every pair except the final one, so it means "a comma follows".
                 // No comma is written after the last member.
-                if (i == lst.Count - 1) Last = false;
+                if (i == lst.Count - 1) CommaFollows = false;
                 if (pair.Key != null)
                 {
                     if (pair.Data == null)
@@ -127,10 +126,8 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent);
                         autokey(pair, outputData);
                         outputData.Append(" null");
-                        // The extra indentation does not matter; the AppendLine still belongs to
-                        // this branch.
-                        if (Last) outputData.Append(',');
-                            outputData.AppendLine();
+                        if (CommaFollows) outputData.Append(',');
+                        outputData.AppendLine();
                     }
                     else if (pair.DataIsString)
                     {
@@ -139,7 +136,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(" \"");
                         adv.EncodeString(pair.DataAsString, outputData);
                         outputData.Append('\"');
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                     else if (pair.DataIsInteger)
@@ -147,7 +144,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent);
                         autokey(pair, outputData);
                         outputData.Append(' ').Append(pair.Data.ToString());
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                     else if (pair.DataIsDecimal)
@@ -166,7 +163,7 @@ namespace BaseTools.Configuration.Parsers
                             // a double.
                             outputData.Append(' ').Append(value.ToString("F2", CultureInfo.InvariantCulture));
                         }
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                     else if (pair.DataIsBoolean)
@@ -174,7 +171,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent);
                         autokey(pair, outputData);
                         outputData.Append(' ').Append(pair.DataAsBoolean ? "true" : "false");
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                     else if (pair.DataIsArray)
@@ -185,7 +182,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent).Append('[').AppendLine();
                         this.WriteConfiguration(pair.DataAsArray, scope + 1, outputData);
                         outputData.Append(indent).Append(']');
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                     else if (pair.DataIsList && pair.DataAsList != config)
@@ -196,7 +193,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent).Append('{').AppendLine();
                         this.WriteConfiguration(pair.DataAsList, scope + 1, outputData);
                         outputData.Append(indent).Append('}');
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                 }
@@ -211,17 +208,17 @@ namespace BaseTools.Configuration.Parsers
                 return;
             }
             string indent = new string('\t', scope);
-            bool Last = true;
+            bool CommaFollows = true;
             for (int i = 0; i < arr.Length; i++)
             {
                 // Same comma rule as for lists: a comma follows every element except the last.
-                if (i == arr.Length - 1) Last = false;
+                if (i == arr.Length - 1) CommaFollows = false;
                 object data = arr[i];
                 if (data == null)
                 {
                     outputData.Append(indent);
                     outputData.Append("null");
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
                 else if (data is string)
@@ -229,13 +226,13 @@ namespace BaseTools.Configuration.Parsers
                     outputData.Append(indent).Append('\"');
                     adv.EncodeString(data.ToString(), outputData);
                     outputData.Append('\"');
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
                 else if (data is int || data is short)
                 {
                     outputData.Append(indent).Append(data.ToString());
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
                 else if (ConfigPair.CheckIsDecimal(data))
@@ -250,14 +247,14 @@ namespace BaseTools.Configuration.Parsers
                     {
                         outputData.Append(value.ToString("F2", CultureInfo.InvariantCulture));
                     }
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
                 else if (data is bool)
                 {
                     outputData.Append(indent);
                     outputData.Append((bool)data ? "true" : "false");
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
                 else if (data is object[]) // C# Style arrays
@@ -267,7 +264,7 @@ namespace BaseTools.Configuration.Parsers
                         outputData.Append(indent).Append('[').AppendLine();
                         this.WriteConfiguration((object[])data, scope + 1, outputData);
                         outputData.Append(indent).Append(']');
-                        if (Last) outputData.Append(',');
+                        if (CommaFollows) outputData.Append(',');
                         outputData.AppendLine();
                     }
                 }
@@ -276,7 +273,7 @@ namespace BaseTools.Configuration.Parsers
                     outputData.Append(indent).Append('{').AppendLine();
                     this.WriteConfiguration((ConfigList)data, scope + 1, outputData);
                     outputData.Append(indent).Append('}');
-                    if (Last) outputData.Append(',');
+                    if (CommaFollows) outputData.Append(',');
                     outputData.AppendLine();
                 }
             }
