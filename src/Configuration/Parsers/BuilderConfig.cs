@@ -55,9 +55,9 @@ namespace BaseTools.Configuration.Parsers {
 		}
 		
 		private void WriteConfiguration(ConfigList config, int scope, StringBuilder outputData) {
-			// Stops at a depth of 255 so that deep nesting, as in lists that contain each other,
-			// cannot exhaust the stack.
-			if (scope > 255) {
+			// Stops past byte.MaxValue levels so that deep nesting, as in lists that contain each
+			// other, cannot exhaust the stack.
+			if (scope > byte.MaxValue) {
 				return;
 			}
 			String tabs = new string('\t', scope);
@@ -90,7 +90,7 @@ namespace BaseTools.Configuration.Parsers {
 						outputData.Append(tabs);
 						autokey(pair, outputData);
 						outputData.Append(" = ").Append(pair.DataAsBoolean ? "true" : "false").Append(';').AppendLine();
-					} else if (pair.DataIsList && ((object)pair.DataAsList != (object)config)) {
+					} else if (pair.DataIsList && pair.DataAsList != config) {
 						outputData.Append(tabs);
 						autokey(pair, outputData);
 						outputData.AppendLine();
