@@ -20,7 +20,7 @@ namespace BaseTools.XS
 
         static XSettings()
         {
-            RealSettingsFolder = IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString(), "XSettings");
+            RealSettingsFolder = IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "XSettings");
         }
 
         #region Static Properties
@@ -34,7 +34,7 @@ namespace BaseTools.XS
             {
                 if (value == null)
                 {
-                    RealSettingsFolder = IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString(), "XSettings");
+                    RealSettingsFolder = IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "XSettings");
                 }
                 else
                 {
@@ -46,7 +46,7 @@ namespace BaseTools.XS
         {
             get
             {
-                return IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString(),"XSettings");
+                return IOHelper.RelativeTo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),"XSettings");
             }
         }
         #endregion
@@ -276,9 +276,7 @@ namespace BaseTools.XS
                 string ch = ChooseInList(new string[] { "ProgramImage.png", "ProgramImage.bmp", "ProgramImage.jpg", "ProgramImage.jpeg" });
                 if (ch != null)
                 {
-                    Bitmap bm;
-                    bm = new Bitmap(RelativeTo(ch));
-                    return bm;
+                    return new Bitmap(RelativeTo(ch));
                 }
                 return null;
             }
@@ -318,7 +316,7 @@ namespace BaseTools.XS
             }
             set
             {
-                BaseTools.Configuration.ConfigList cn = new BaseTools.Configuration.ConfigList();
+                ConfigList cn = new ConfigList();
                 cn.AddString("Name", value.Name);
                 cn.AddString("Author", value.Author);
                 cn.AddString("Description", value.Description);
