@@ -146,7 +146,7 @@ namespace BaseTools.Strings
             bool isEscape = false;
             // Set once the token has content or has opened a quote. A special character then ends
             // the token and is unread, so the next call returns it as a token of its own.
-            bool emptyBB = false;
+            bool hasContent = false;
             char quoteChar = '\0';
 
             while (stream.Available())
@@ -176,7 +176,7 @@ namespace BaseTools.Strings
                         }
                         curSB.Append(Convert.ToChar(num, System.Globalization.CultureInfo.InvariantCulture));
                         isEscape = false;
-                        emptyBB = true;
+                        hasContent = true;
                         continue;
                     }
 
@@ -191,14 +191,14 @@ namespace BaseTools.Strings
                         curSB.Append(adv.Escapes[index].Output);
                     }
                     isEscape = false;
-                    emptyBB = true;
+                    hasContent = true;
                     continue;
                 }
 
                 if (quoted && esc.Contains(c))
                 {
                     isEscape = true;
-                    emptyBB = true;
+                    hasContent = true;
                     continue;
                 }
                 // A quote is closed by the character that opened it or by any close-quote
@@ -211,7 +211,7 @@ namespace BaseTools.Strings
                 {
                     quoteChar = c;
                     quoted = true;
-                    emptyBB = true;
+                    hasContent = true;
                     continue;
                 }
                 if (!quoted && ws.Contains(c))
@@ -220,7 +220,7 @@ namespace BaseTools.Strings
                 }
                 if (!quoted && sp.Contains(c))
                 {
-                    if (emptyBB) { stream.Unread(); } else { curSB.Append(c); }
+                    if (hasContent) { stream.Unread(); } else { curSB.Append(c); }
                     return new StringBlock(curSB.ToString(), false);
                 }
                 if (!quoted)
@@ -235,7 +235,7 @@ namespace BaseTools.Strings
                         {
                             SkipComment();
                             SkipWhitespace();
-                            emptyBB = false;
+                            hasContent = false;
                             if (curSB.Length >= testSeq.Sequence.Length)
                             {
                                 return new StringBlock(curSB.Remove(curSB.Length - testSeq.Sequence.Length + 1,
@@ -249,7 +249,7 @@ namespace BaseTools.Strings
                         {
                             int nlIndex = SkipLine();
                             SkipWhitespace();
-                            emptyBB = false;
+                            hasContent = false;
                             if (curSB.Length >= testSeq.Sequence.Length)
                             {
                                 // The text before the comment is returned now, and the newline
@@ -276,12 +276,12 @@ namespace BaseTools.Strings
                         }
                         // A matched sequence with none of these types is dropped, and its final
                         // character is not added to the token.
-                        emptyBB = true;
+                        hasContent = true;
                         continue;
                     }
                 }
                 curSB.Append(c);
-                emptyBB = true;
+                hasContent = true;
             }
             // End of input. An unclosed quote still counts as quoted.
             return new StringBlock(curSB.ToString(), quoted);
