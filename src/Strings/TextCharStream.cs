@@ -10,14 +10,14 @@ namespace BaseTools.Strings
     {
         private bool useBuffer;
         private char bufferChar;
-        private char prevChar;
+        private char nextChar;
         private TextReader inputReader;
         /// <summary>
-        /// at_eof means the reader was empty at construction. at_eof2 means no character is left to
-        /// return.
+        /// emptyInput means the reader was empty at construction. atEnd means no character is left
+        /// to return.
         /// </summary>
-        private bool at_eof;
-        private bool at_eof2;
+        private bool emptyInput;
+        private bool atEnd;
 
         public TextCharStream(TextReader sr)
         {
@@ -25,18 +25,18 @@ namespace BaseTools.Strings
             int res = sr.Read();
             if (res == -1)
             {
-                at_eof = true;
-                at_eof2 = true;
+                emptyInput = true;
+                atEnd = true;
             }
             else
             {
-                prevChar = (char)res;
+                nextChar = (char)res;
             }
         }
 
         public bool Available()
         {
-            return (useBuffer || !at_eof2);
+            return (useBuffer || !atEnd);
         }
 
         public char Next()
@@ -46,26 +46,26 @@ namespace BaseTools.Strings
                 useBuffer = false;
                 return bufferChar;
             }
-            if (at_eof2)
+            if (atEnd)
             {
                 return '\0';
             }
-            bufferChar = prevChar;
-            if (!at_eof)
+            bufferChar = nextChar;
+            if (!emptyInput)
             {
                 int res = inputReader.Read();
                 if (res == -1)
                 {
-                    at_eof2 = true;
+                    atEnd = true;
                 }
                 else
                 {
-                    prevChar = (char)res;
+                    nextChar = (char)res;
                 }
             }
             else
             {
-                at_eof2 = true;
+                atEnd = true;
             }
             return bufferChar;
         }
