@@ -54,10 +54,11 @@ namespace BaseTools.Helpers {
     #region Paths
 
     /// <summary>
-    /// Platform values 4, 6 and 128 are treated as non-Windows; any other value counts as Windows.
+    /// Unix, MacOSX and the value 128 are treated as non-Windows; any other platform counts as
+    /// Windows.
     /// </summary>
-    private static int ptfrm = (int)System.Environment.OSVersion.Platform;
-    private static bool IsWin = ptfrm != 4 && ptfrm != 6 && ptfrm != 128;
+    private static System.PlatformID platform = System.Environment.OSVersion.Platform;
+    private static bool IsWin = platform != System.PlatformID.Unix && platform != System.PlatformID.MacOSX && (int)platform != 128;
 
     private static string sSlash = IsWin ? "\\" : "/";
     private static string sSlashR = IsWin ? "/" : "\\";
