@@ -12,7 +12,7 @@ namespace BaseTools.Maths {
     /// One line per row, e.g. "[1, 2]" then "[3, 4]".
     /// </summary>
     public override string ToString() {
-      var rv = new System.Text.StringBuilder();
+      var rv = new StringBuilder();
       int rows = table.GetLength(0), cols = table.GetLength(1);
       for(int r = 0; r < rows; r++) {
         rv.Append("[");
